@@ -338,12 +338,12 @@ public class DTHInfoCollector: IDTHInfoCollector
 
         try
         {
-            result.AddRange(GetRegistryKeysAndValues(_coreRegistryKey));
-            result.AddRange(GetRegistryKeysAndValues(_dthRegistryKey));
+            var registryLines = GetRegistryKeysAndValues(_coreRegistryKey);
+            registryLines.AddRange(GetRegistryKeysAndValues(_dthRegistryKey));
+            result.AddRange(registryLines);
 
-            // The count includes the three banner lines already in the list and the key path
-            // lines.
-            _log?.Info($"DTH registry information collected. Key and values found: {result.Count()}.");
+            // The count includes the key path lines, but not the banner lines.
+            _log?.Info($"DTH registry information collected. Key and values found: {registryLines.Count()}.");
         }
         catch (Exception e)
         {
