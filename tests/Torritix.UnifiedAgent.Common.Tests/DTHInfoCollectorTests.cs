@@ -1,5 +1,6 @@
 using System.Diagnostics;
 using Microsoft.Win32;
+using Torritix.Client.Framework.Common;
 using Xunit;
 
 namespace Torritix.UnifiedAgent.Common.Tests;
@@ -50,8 +51,9 @@ public class DTHInfoCollectorTests : IDisposable
         SetValue(@"SOFTWARE\Torritix\CoreServices.Client\AgentPlugins\plugin", "DllPath", assembly);
         WriteEvent("Torritix TechHub", "TechHub stopped");
         WriteEvent("Spooler", "Spooler stopped");
+        var log = new RecordingLog();
 
-        var report = Collect();
+        var report = Collect(log: log);
 
         Assert.DoesNotContain("Unable to collect", report);
         Assert.Contains("FileName: Agent.exe, Version: 1.0.0.0", Section(report, "DTH FOLDER"));
@@ -65,6 +67,7 @@ public class DTHInfoCollectorTests : IDisposable
         Assert.Contains("{ \"Channel\": \"Stable\" }", Section(report, "JSON"));
         Assert.Contains($"InstallLocation: {_installFolder}", Section(report, "DTH REG"));
         Assert.Contains($"DllPath: {assembly}", Section(report, "DTH REG"));
+        Assert.Contains("DTH registry information collected. Key and values found: 13.", log);
         Assert.Contains("System's Image State: IMAGE_STATE_COMPLETE", Section(report, "OOBE"));
         Assert.Contains($"Assembly: {assembly}{Environment.NewLine}\tFile ACL Compliant:", Section(report, "ACLs"));
         Assert.Contains($"ExecutablePath: {assembly}{Environment.NewLine}\tFile ACL Compliant:", Section(report, "ACLs"));
@@ -140,9 +143,9 @@ public class DTHInfoCollectorTests : IDisposable
         EventLog.WriteEntry(source, message);
     }
 
-    private string Collect(DateTime? startTime = null)
+    private string Collect(DateTime? startTime = null, ILog log = null)
     {
-        var collector = new DTHInfoCollector(Path.Combine(_root, "report"));
+        var collector = new DTHInfoCollector(Path.Combine(_root, "report"), log);
         collector.CollectInformation(startTime);
         return File.ReadAllText(collector.OutputFullFileNamePath);
     }
@@ -151,5 +154,18 @@ public class DTHInfoCollectorTests : IDisposable
     {
         var start = report.IndexOf($"{name} START", StringComparison.Ordinal);
         return report.Substring(start, report.IndexOf($"{name} END", StringComparison.Ordinal) - start);
+    }
+
+    private class RecordingLog : List<string>, ILog
+    {
+        public void Trace(string message) => Add(message);
+
+        public void Info(string message) => Add(message);
+
+        public void Warning(string message) => Add(message);
+
+        public void Warning(Exception exception, string message) => Add(message);
+
+        public void Error(string message) => Add(message);
     }
 }
