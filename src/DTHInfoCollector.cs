@@ -258,7 +258,7 @@ public class DTHInfoCollector: IDTHInfoCollector
         {
             // Reads every Application log entry and filters in memory, so the time cost grows with
             // the size of the log.
-            var applicationLog = new EventLog("Application");
+            using var applicationLog = new EventLog("Application");
             // Filters on TimeWritten but sorts and prints TimeGenerated; the comparison is strict,
             // so entries written exactly at startTime are left out.
             var sourceDTH = applicationLog.Entries.Cast<EventLogEntry>()
@@ -568,7 +568,7 @@ public class DTHInfoCollector: IDTHInfoCollector
     {
         // Check RPM registrations
         var registryKey = @"SOFTWARE\Torritix\Torritix TechHub\RPMRegistration";
-        var rpmRegistrationKey = Registry.LocalMachine.OpenSubKey(registryKey);
+        using var rpmRegistrationKey = Registry.LocalMachine.OpenSubKey(registryKey);
 
         if (rpmRegistrationKey == null)
         {
@@ -588,7 +588,7 @@ public class DTHInfoCollector: IDTHInfoCollector
             // Only values under PublishingAssemblies are checked; a subkey without it adds a
             // message and is skipped.
             var rpmKeyPath = $@"SOFTWARE\Torritix\Torritix TechHub\RPMRegistration\{childKey}\PublishingAssemblies";
-            var childRegistryKey = Registry.LocalMachine.OpenSubKey(rpmKeyPath);
+            using var childRegistryKey = Registry.LocalMachine.OpenSubKey(rpmKeyPath);
 
             if (childRegistryKey == null)
             {
@@ -641,7 +641,7 @@ public class DTHInfoCollector: IDTHInfoCollector
     {
         // Check agent registrations
         var registryKey = @"SOFTWARE\Torritix\Torritix TechHub\AgentRegistration";
-        var agentRegistrationKey = Registry.LocalMachine.OpenSubKey(registryKey);
+        using var agentRegistrationKey = Registry.LocalMachine.OpenSubKey(registryKey);
 
         if (agentRegistrationKey == null)
         {
@@ -696,7 +696,7 @@ public class DTHInfoCollector: IDTHInfoCollector
     {
         // Check core subagent plugin registrations
         var registryKey = @"SOFTWARE\Torritix\CoreServices.Client\AgentPlugins";
-        var pluginRegistrationKey = Registry.LocalMachine.OpenSubKey(registryKey);
+        using var pluginRegistrationKey = Registry.LocalMachine.OpenSubKey(registryKey);
 
         if (pluginRegistrationKey == null)
         {
