@@ -512,11 +512,9 @@ public class DTHInfoCollector: IDTHInfoCollector
         // throw.
         int insertPosition = (originalString.Length / 2) - (stringToInsert.Length / 2);
 
-        string modifiedString = originalString.Substring(0, insertPosition) + 
-                                stringToInsert +
-                                originalString.Substring(insertPosition + stringToInsert.Length);
-
-        return modifiedString;
+        return originalString.Substring(0, insertPosition) +
+               stringToInsert +
+               originalString.Substring(insertPosition + stringToInsert.Length);
     }
 
     /// <summary>
